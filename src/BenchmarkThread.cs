@@ -190,6 +190,8 @@ namespace bench
 				}
 			}
 			tasks = null;
+			avail.Dispose();
+			queue.Dispose();
 			queue = null;
 			workers = null;
 			long stop = DateTime.Now.Ticks;
