@@ -66,7 +66,6 @@ namespace bench
 			public void regenerate()
 			{
 				TreeNode v = this;
-				TreeNode tnv;
 				do { 
 					v.sum = v.mySize();
 					if (v.left != null) { 
@@ -75,8 +74,8 @@ namespace bench
 					if (v.right != null) { 
 						v.sum += v.right.sum;
 					} 
-					tnv = v.up; v = tnv;
-				} while (tnv != null);
+					v = v.up;
+				} while (v != null);
 			}
 		}
 
@@ -90,7 +89,7 @@ namespace bench
 	
 		public override void Test()
 		{
-            int i, j;
+            int i;
             RandomJames random = new RandomJames();          
             
             TreeNode root = new TreeNode(0, null);
