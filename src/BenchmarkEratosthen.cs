@@ -27,7 +27,6 @@ namespace bench
 	
 		public override void Test()
 		{
-			int alt = this.alt;
  	        switch (alt) {
 			default:
 			{
