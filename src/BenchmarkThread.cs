@@ -55,7 +55,7 @@ namespace bench
 
 		protected void WorkerRun(Object data)
 		{
-	        WorkerData lData = (WorkerData)data;
+	        WorkerData worker = (WorkerData)data;
 			while (true) { 
 				avail.WaitOne();
 				// A worker is woken with running false only at shutdown.
@@ -79,9 +79,9 @@ namespace bench
 					putTask(t);
 					avail.Release();
 				} else { // message digest task
-	                lData.sha.init();
-	                lData.sha.update(t.data);
-	                setResult(lData.sha.finish());
+	                worker.sha.init();
+	                worker.sha.update(t.data);
+	                setResult(worker.sha.finish());
 					// The slot is freed only after the digest is done, which is why the final wait
 					// on every slot also waits for all results.
 					queue.Release();
